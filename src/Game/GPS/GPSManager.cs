@@ -1,8 +1,6 @@
 using System;
 using Game.Character;
-using Game.Character.CharacterMovement;
 using Game.Traffic;
-using Game.UI;
 using UnityEngine;
 
 

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Game.GPS
+{
+	public interface IGPSRenderer
+	{
+		void SetPositions(Vector3[] positions);
+	}
+}
