@@ -293,15 +293,17 @@ namespace Game.GPS
 				passSectorsXmax++;
 				passSectorsZ--;
 				passSectorsZmax++;
-				// Top and bottom rows of the ring. The side loops below leave out the corners
-				// already covered.
-				for (var i = passSectorsX; i <= passSectorsXmax; i++)
+				// Top and bottom rows of the ring, cut to the grid so that no index wraps into
+				// another row. The side loops below leave out the corners already covered.
+				var rowStart = Mathf.Clamp(passSectorsX, 0, sectorLineCount - 1);
+				var rowEnd = Mathf.Clamp(passSectorsXmax, 0, sectorLineCount - 1);
+				for (var i = rowStart; i <= rowEnd; i++)
 				{
 					if (passSectorsZ < 0) break;
 					var currentPassSectorsZ = passSectorsZ;
 					sectorsList.Add(i + currentPassSectorsZ * sectorLineCount);
 				}
-				for (var i = passSectorsX; i <= passSectorsXmax; i++)
+				for (var i = rowStart; i <= rowEnd; i++)
 				{
 					if (passSectorsZmax >= sectorLineCount) break;
 					var currentPassSectorsZ = passSectorsZmax;
