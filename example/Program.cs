@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Game.Character;
 using Game.Character.CharacterController;
 using Game.GPS;
@@ -58,13 +57,8 @@ public static class Program
 	private static void Print(string step)
 	{
 		Console.WriteLine("== " + step);
-		var lineRenderer = scene.QwestLineObject.GetComponent<LineRenderer>();
-		var linePositions = new Vector3[lineRenderer.positionCount];
-		lineRenderer.GetPositions(linePositions);
-		Console.WriteLine("quest line: active {0}, positions {1}", scene.QwestLineObject.activeSelf, string.Join(" ", linePositions));
-		var mesh = scene.UserMarkLineObject.GetComponent<MeshFilter>().mesh;
-		// The strip's buffers have room to spare: only the vertices that its triangles use are shown.
-		var vertices = mesh == null ? new Vector3[0] : mesh.vertices.Take(mesh.triangles.Max() + 1).ToArray();
+		Console.WriteLine("quest line: active {0}, positions {1}", scene.QwestLineObject.activeSelf, string.Join(" ", scene.QwestLinePositions()));
+		var vertices = scene.UserMarkLineVertices();
 		Console.WriteLine("map mark line: active {0}, {1} vertices {2}", scene.UserMarkLineObject.activeSelf, vertices.Length, string.Join(" ", vertices));
 	}
 }

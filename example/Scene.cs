@@ -65,6 +65,24 @@ public class Scene
 		return scene;
 	}
 
+	public Vector3[] QwestLinePositions()
+	{
+		var lineRenderer = QwestLineObject.GetComponent<LineRenderer>();
+		var positions = new Vector3[lineRenderer.positionCount];
+		lineRenderer.GetPositions(positions);
+		return positions;
+	}
+
+	/// <summary>
+	/// The map mark's strip, two vertices a point. Its buffers have room to spare: only the
+	/// vertices that its triangles use are given.
+	/// </summary>
+	public Vector3[] UserMarkLineVertices()
+	{
+		var mesh = UserMarkLineObject.GetComponent<MeshFilter>().mesh;
+		return mesh == null ? new Vector3[0] : mesh.vertices.Take(mesh.triangles.Max() + 1).ToArray();
+	}
+
 	private static RoadPoint Road(float x, float z)
 	{
 		return new RoadPoint { Point = new Vector3(x, 0, z), RoadLinks = new RoadLink[0] };

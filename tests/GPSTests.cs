@@ -135,7 +135,7 @@ public class GPSTests
 		renderer.SetPositions(positions);
 		Assert.True(scene.UserMarkLineObject.GetComponent<MeshRenderer>().enabled);
 		Assert.Equal(Route(positions), UserMarkLine());
-		var vertices = scene.UserMarkLineObject.GetComponent<MeshFilter>().mesh.vertices;
+		var vertices = scene.UserMarkLineVertices();
 		for (var i = 0; i < positions.Length; i++)
 		{
 			Assert.Equal(renderer.Width, Vector3.Distance(vertices[2 * i], vertices[2 * i + 1]), 3);
@@ -246,10 +246,7 @@ public class GPSTests
 
 	private static string QwestLine()
 	{
-		var lineRenderer = scene.QwestLineObject.GetComponent<LineRenderer>();
-		var positions = new Vector3[lineRenderer.positionCount];
-		lineRenderer.GetPositions(positions);
-		return Route(positions);
+		return Route(scene.QwestLinePositions());
 	}
 
 	/// <summary>
@@ -257,9 +254,8 @@ public class GPSTests
 	/// </summary>
 	private static string UserMarkLine()
 	{
-		var mesh = scene.UserMarkLineObject.GetComponent<MeshFilter>().mesh;
-		var vertices = mesh.vertices;
-		var points = Enumerable.Range(0, mesh.triangles.Max() / 2 + 1)
+		var vertices = scene.UserMarkLineVertices();
+		var points = Enumerable.Range(0, vertices.Length / 2)
 			.Select(i => Point((vertices[2 * i].x + vertices[2 * i + 1].x) / 2, (vertices[2 * i].z + vertices[2 * i + 1].z) / 2));
 		return Route(points.ToArray());
 	}
