@@ -197,12 +197,10 @@ public class GPSTests
 	[Fact]
 	public void GetPathCachesARepeatedPairAndSearchesAgainAfterAFailure()
 	{
-		var start = Road(Point(0, 0));
-		var middle = Road(Point(0, 10), start);
-		var goal = Road(Point(10, 10), middle);
+		var goal = Road(Point(10, 10));
+		var middle = Road(Point(0, 10), goal);
+		var start = Road(Point(0, 0), middle);
 		var unlinked = Road(Point(20, 20), goal);
-		start.RoadLinks = new[] { new RoadLink { Link = middle } };
-		middle.RoadLinks = new[] { new RoadLink { Link = goal } };
 		var algorithm = new AlgorithmDijkstra();
 		algorithm.Init(new[] { start, middle, goal, unlinked }, false);
 		Assert.Equal(3, algorithm.GetPath(start, goal).Count);
