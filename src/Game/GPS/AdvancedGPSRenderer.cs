@@ -139,8 +139,9 @@ namespace Game.GPS
 					// The bisector points to the inside of the turn, so its sign is flipped to
 					// keep left and right consistent along the strip.
 					var multiplier = IsRightTurn(dirOfBisec, positions[i - 1], positions[i]) ? -1 : 1;
-					// Covers a first point duplicated into slot 0, as the simple path does.
-					if (i == 1 && positions[i - 1] == positions[i])
+					// Covers a point duplicated from the one before it, as the simple path does in
+					// slot 0: the turn test then measures a zero-length segment.
+					if (positions[i - 1] == positions[i])
 					{
 						multiplier = -1;
 					}
