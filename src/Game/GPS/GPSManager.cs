@@ -103,7 +103,8 @@ namespace Game.GPS
 		{
 			gpsLine.TargetPos = newPos;
 			gpsLine.Enabled = true;
-			gpsLine.RendererGameObject.SetActive(true);
+			// While the GPS is off the line stays hidden; EnableGPS shows it again.
+			gpsLine.RendererGameObject.SetActive(enabled);
 			// Forces a recalculation on the next tick whatever the player's movement.
 			gpsLine.FirstRender = true;
 		}
