@@ -142,8 +142,11 @@ public class GPSTests
 			Assert.Equal(renderer.Y, vertices[2 * i].y);
 		}
 
+		// With no route, neither draws anything.
 		renderer.SetPositions(null);
 		Assert.False(scene.UserMarkLineObject.GetComponent<MeshRenderer>().enabled);
+		scene.QwestLineObject.GetComponent<SimpleGPSRenderer>().SetPositions(null);
+		Assert.Empty(scene.QwestLinePositions());
 	}
 
 	[Fact]

@@ -9,6 +9,12 @@ namespace Game.GPS
 
 		public void SetPositions(Vector3[] positions)
 		{
+			// No route: the line draws nothing.
+			if (positions == null)
+			{
+				lineRenderer.SetVertexCount(0);
+				return;
+			}
 			// The count is set before the positions so the whole array is drawn.
 			lineRenderer.SetVertexCount(positions.Length);
 			lineRenderer.SetPositions(positions);
