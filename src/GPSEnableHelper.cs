@@ -18,7 +18,7 @@ public class GPSEnableHelper : MonoBehaviour
 	private void Update()
 	{
 		var interactionsManager = PlayerInteractionsManager.Instance;
-		if (!(bool)interactionsManager)
+		if (!interactionsManager)
 		{
 			return;
 		}
