@@ -47,12 +47,10 @@ namespace Game.GPS
 		public static float DistanceBetweenPointAndLine(Vector3 point, Vector3 pointOnLineA, Vector3 pointOnLineB)
 		{
 			//A = pointOnLineA,  B = pointOnLineB,  C = point;
-			float distance;
 			// |AC x AB| / |AB| is the perpendicular distance to the infinite line through A and B,
 			// so A and B must differ.
 			var crossProduct = Vector3.Cross(pointOnLineA - point, pointOnLineB - pointOnLineA);
-			distance = crossProduct.magnitude / (pointOnLineB - pointOnLineA).magnitude;
-			return distance;
+			return crossProduct.magnitude / (pointOnLineB - pointOnLineA).magnitude;
 		}
 
 		public static float DistanceBetweenPointAndSegment(Vector3 point, Vector3 segmentEndA, Vector3 segmentEndB)
@@ -70,20 +68,20 @@ namespace Game.GPS
 
 		public static bool IsThePointBetweenSegmentEnds(Vector3 point, Vector3 segmentEndA, Vector3 segmentEndB)
 		{
-			Vector3 tempA, tempB;
+			Vector3 nearerEnd, fartherEnd;
 			if (Vector3.Distance(point, segmentEndA) < Vector3.Distance(point, segmentEndB))
 			{
-				tempA = segmentEndA;
-				tempB = segmentEndB;
+				nearerEnd = segmentEndA;
+				fartherEnd = segmentEndB;
 			}
 			else
 			{
-				tempA = segmentEndB;
-				tempB = segmentEndA;
+				nearerEnd = segmentEndB;
+				fartherEnd = segmentEndA;
 			}
 			// Only the angle at the nearer end is tested. Under 90 degrees, the point projects
 			// toward the other end.
-			return Vector3.Angle(tempB - tempA, point - tempA) < 90f;
+			return Vector3.Angle(fartherEnd - nearerEnd, point - nearerEnd) < 90f;
 		}
 
 		public static void CalculatePath(Vector3 playerPos, GPSManager.GPSLine gpsLine, bool advancedLogic = false)
@@ -300,26 +298,22 @@ namespace Game.GPS
 				for (var i = rowStart; i <= rowEnd; i++)
 				{
 					if (passSectorsZ < 0) break;
-					var currentPassSectorsZ = passSectorsZ;
-					sectorsList.Add(i + currentPassSectorsZ * sectorLineCount);
+					sectorsList.Add(i + passSectorsZ * sectorLineCount);
 				}
 				for (var i = rowStart; i <= rowEnd; i++)
 				{
 					if (passSectorsZmax >= sectorLineCount) break;
-					var currentPassSectorsZ = passSectorsZmax;
-					sectorsList.Add(i + currentPassSectorsZ * sectorLineCount);
+					sectorsList.Add(i + passSectorsZmax * sectorLineCount);
 				}
 				for (var j = passSectorsZ + 1; j < passSectorsZmax; j++)
 				{
 					if (passSectorsX < 0) break;
-					var currentPassSectorsX = passSectorsX;
-					sectorsList.Add(currentPassSectorsX + j * sectorLineCount);
+					sectorsList.Add(passSectorsX + j * sectorLineCount);
 				}
 				for (var j = passSectorsZ + 1; j < passSectorsZmax; j++)
 				{
 					if (passSectorsXmax >= sectorLineCount) break;
-					var currentPassSectorsX = passSectorsXmax;
-					sectorsList.Add(currentPassSectorsX + j * sectorLineCount);
+					sectorsList.Add(passSectorsXmax + j * sectorLineCount);
 				}
 				// The first ring with any node decides the result.
 				passSectorNode = GetNearestNodeInSectorsList(targetPos, sectorsList);
