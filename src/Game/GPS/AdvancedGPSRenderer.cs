@@ -187,8 +187,8 @@ namespace Game.GPS
 		private bool IsRightTurn(Vector3 dirOfBisec, Vector3 first, Vector3 second)
 		{
 			var dirOfOffsetForSecond = GetDirOfOffset(first, second);
-			var rotationVect = Vector3.Dot(dirOfOffsetForSecond, dirOfBisec);
-			if (rotationVect > 0)
+			var dot = Vector3.Dot(dirOfOffsetForSecond, dirOfBisec);
+			if (dot > 0)
 			{
 				return true;
 			}
