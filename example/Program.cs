@@ -5,7 +5,7 @@ using Game.GPS;
 using UnityEngine;
 
 /// <summary>
-/// The start: plays the engine and the scene, then drives the GPS as a player would.
+/// Plays the engine and the scene, then drives the GPS as a player would.
 /// </summary>
 public static class Program
 {

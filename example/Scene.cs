@@ -7,7 +7,7 @@ using Game.Traffic;
 using UnityEngine;
 
 /// <summary>
-/// The scene's part: the GameObjects with their components and fields, and the road network.
+/// The scene: the GameObjects with their components and fields, and the road network.
 /// </summary>
 public class Scene
 {

@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The GPS's jobs, run through the start's scene, then the rules they rest on. One class, so the
+/// What the GPS does, run through the example's scene, then the rules it rests on. One class, so the
 /// tests run one at a time over the one scene: its managers are singletons and the GPS's sector
 /// map is static.
 /// </summary>
